@@ -33,8 +33,8 @@ public class FootIKPosition : MonoBehaviour {
     public float LeftFootOffsetByGravAxis { get { return leftFootOffsetByGravAxis; } }
     void OnAnimatorIK(int layerIndex)
     {
-        rightFootOffsetByGravAxis = CheckFootGrounded(AvatarIKGoal.LeftFoot);
-        leftFootOffsetByGravAxis = CheckFootGrounded(AvatarIKGoal.RightFoot);
+        rightFootOffsetByGravAxis = CheckFootGrounded(AvatarIKGoal.RightFoot);
+        leftFootOffsetByGravAxis = CheckFootGrounded(AvatarIKGoal.LeftFoot);
     }
 
     /// <summary>

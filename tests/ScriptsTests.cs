@@ -58,4 +58,19 @@ public class ScriptsTests
         Assert.True(animator.GetBool("landing"));
         Assert.InRange(character.transform.position.y, 0f, 0.1f);
     }
+
+    [Fact]
+    public void EachFootReportsItsOwnGround()
+    {
+        // A step under the right foot (local x 0.1) alone, its top a little above the pivot.
+        Box(new Vector3(0.5f, 0.05f, 0), new Vector3(0.9f, 0.1f, 1));
+        Animator animator = Character(Vector3.zero).GetComponent<Animator>();
+        FootIKPosition feet = animator.GetComponent<FootIKPosition>();
+
+        EngineLoop.Frame();
+        Assert.True(feet.RightFootOffsetByGravAxis >= 0);
+        Assert.Equal(-1, feet.LeftFootOffsetByGravAxis);
+        Assert.Equal(1, animator.GetIKPositionWeight(AvatarIKGoal.RightFoot));
+        Assert.Equal(0, animator.GetIKPositionWeight(AvatarIKGoal.LeftFoot));
+    }
 }
