@@ -1,5 +1,8 @@
+using System;
+using System.IO;
 using System.Reflection;
 using UnityEngine;
+using UnityStandardAssets.CrossPlatformInput;
 using Xunit;
 
 /// <summary>
@@ -35,7 +38,7 @@ public class ScriptsTests
 
     private static void Run(float seconds)
     {
-        for (int frame = (int)System.Math.Round(seconds / Time.deltaTime); frame > 0; frame--)
+        for (int frame = (int)Math.Round(seconds / Time.deltaTime); frame > 0; frame--)
         {
             EngineLoop.Frame();
         }
@@ -72,5 +75,116 @@ public class ScriptsTests
         Assert.Equal(-1, feet.LeftFootOffsetByGravAxis);
         Assert.Equal(1, animator.GetIKPositionWeight(AvatarIKGoal.RightFoot));
         Assert.Equal(0, animator.GetIKPositionWeight(AvatarIKGoal.LeftFoot));
+    }
+
+    [Fact]
+    public void WalksRunsAndTurnsOnTheSpot()
+    {
+        Box(new Vector3(0, -0.5f, 0), new Vector3(40, 1, 40));
+        GameObject character = Character(Vector3.zero);
+        character.AddComponent<HumUserController>();
+        Animator animator = character.GetComponent<Animator>();
+        CrossPlatformInputManager.SetAxis("Horizontal", 0);
+        CrossPlatformInputManager.SetAxis("Vertical", 1);
+        foreach (float speed in new[] { 0.5f, 1f })
+        {
+            if (speed == 1f)
+            {
+                CrossPlatformInputManager.SetButtonDown("Jump");
+            }
+            Run(0.5f);
+            Vector3 start = character.transform.position;
+            Run(1f);
+            Assert.Equal(speed, Vector3.Dot(character.transform.position - start, character.transform.forward), 2);
+        }
+        CrossPlatformInputManager.SetButtonUp("Jump");
+
+        CrossPlatformInputManager.SetAxis("Horizontal", 1);
+        Run(0.1f);
+        Assert.Equal(0, animator.GetFloat("turn"));
+
+        CrossPlatformInputManager.SetAxis("Vertical", 0);
+        Run(0.1f);
+        float yaw = character.transform.eulerAngles.y;
+        Vector3 spot = character.transform.position;
+        Run(1f);
+        Assert.Equal(90, (character.transform.eulerAngles.y - yaw + 360) % 360, 0);
+        Assert.Equal(1, animator.GetFloat("turn"));
+        Assert.True(Vector3.Distance(spot, character.transform.position) < 0.01f);
+    }
+
+    [Fact]
+    public void GravityZonePullsAwayFromItsAxis()
+    {
+        GameObject zone = new GameObject("Zone");
+        zone.AddComponent<GravityAnomalia>();
+        HumPhysic physic = Character(new Vector3(1, 1, 1)).GetComponent<HumPhysic>();
+
+        Run(0.1f);
+        Vector3 local = physic.transform.position - zone.transform.position;
+        Assert.Equal(HumPhysic.GRAVITY_STANDART, physic.Gravity.magnitude, 3);
+        Assert.True(Vector3.Dot(physic.Gravity.normalized, new Vector3(0, local.y, local.z).normalized) > 0.999f);
+        Assert.True(Vector3.Dot(physic.transform.up, -physic.Gravity.normalized) > 0.999f);
+
+        // Past the zone's weight along its x axis, then past its radius.
+        foreach (Vector3 offset in new[] { new Vector3(3.5f, 0, 0), new Vector3(0, 5, 0) })
+        {
+            zone.transform.position = physic.transform.position - offset;
+            EngineLoop.Frame();
+            Assert.Equal(Physics.gravity, physic.Gravity);
+        }
+    }
+
+    [Fact]
+    public void AdsShowAfterThreeSecondsThenEveryThirtyAtMostThrice()
+    {
+        StringWriter output = new StringWriter();
+        Console.SetOut(output);
+        UAdsManager first = new GameObject("Ads").AddComponent<UAdsManager>();
+        new GameObject("Ads").AddComponent<UAdsManager>();
+
+        float elapsed = 0;
+        foreach ((float until, int ads) in new[] { (2.9f, 0), (3.1f, 1), (33f, 1), (33.2f, 2), (63.2f, 3), (130f, 3) })
+        {
+            Run(until - elapsed);
+            elapsed = until;
+            Assert.Equal(ads, output.ToString().Split('\n', StringSplitOptions.RemoveEmptyEntries).Length);
+        }
+        Assert.Equal(new[] { first }, UnityEngine.Object.FindObjectsOfType<UAdsManager>());
+    }
+
+    [Fact]
+    public void JumpLayerFadesInThreePerSecondInTheAirAndOutOnePerSecondOnTheGround()
+    {
+        Box(new Vector3(0, -0.5f, 0), new Vector3(40, 1, 40));
+        Animator animator = Character(new Vector3(0, 5, 0)).GetComponent<Animator>();
+
+        Run(0.1f);
+        float weight = animator.GetLayerWeight(1);
+        Run(0.1f);
+        Assert.Equal(weight + 0.3f, animator.GetLayerWeight(1), 3);
+
+        // Landed after about a second in the air.
+        Run(1.1f);
+        weight = animator.GetLayerWeight(1);
+        Run(0.2f);
+        Assert.Equal(weight - 0.2f, animator.GetLayerWeight(1), 3);
+    }
+
+    [Fact]
+    public void LiftedFootKeepsItsPlantedPositionWhileItsWeightFades()
+    {
+        Box(new Vector3(0, -0.5f, 0), new Vector3(40, 1, 40));
+        BoxCollider step = Box(new Vector3(0.5f, 0.05f, 0), new Vector3(0.9f, 0.1f, 1));
+        Animator animator = Character(Vector3.zero).GetComponent<Animator>();
+        Run(0.5f);
+        Vector3 planted = animator.GetIKPosition(AvatarIKGoal.RightFoot);
+        Assert.Equal(1, animator.GetIKPositionWeight(AvatarIKGoal.RightFoot));
+
+        // The step sinks into the ground, out of the foot's contact range.
+        step.center = new Vector3(0.5f, -0.5f, 0);
+        EngineLoop.Frame();
+        Assert.Equal(planted, animator.GetIKPosition(AvatarIKGoal.RightFoot));
+        Assert.Equal(1 - Time.fixedDeltaTime * 5, animator.GetIKPositionWeight(AvatarIKGoal.RightFoot), 3);
     }
 }
