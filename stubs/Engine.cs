@@ -8,10 +8,9 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    [AttributeUsage(AttributeTargets.Field)]
     public class SerializeField : Attribute { }
 
-    public enum Space { World, Self }
+    public enum Space { Self }
 
     public static class Time
     {
@@ -72,7 +71,7 @@ namespace UnityEngine
 
         internal void SendMessage(string message, params object[] args)
         {
-            foreach (MonoBehaviour behaviour in components.OfType<MonoBehaviour>().ToArray())
+            foreach (MonoBehaviour behaviour in components.OfType<MonoBehaviour>())
             {
                 behaviour.Send(message, args);
             }
@@ -114,8 +113,7 @@ namespace UnityEngine
 
         public void Rotate(Vector3 axis, float angle, Space relativeTo)
         {
-            Quaternion turn = Quaternion.AngleAxis(angle, axis);
-            rotation = relativeTo == Space.Self ? rotation * turn : turn * rotation;
+            rotation = rotation * Quaternion.AngleAxis(angle, axis);
         }
 
         /// <summary>
@@ -252,7 +250,7 @@ namespace UnityEngine
         public float height;
     }
 
-    public enum AvatarIKGoal { LeftFoot, RightFoot, LeftHand, RightHand }
+    public enum AvatarIKGoal { LeftFoot, RightFoot }
 
     public class Animator : Behaviour
     {
@@ -260,8 +258,8 @@ namespace UnityEngine
         private readonly HashSet<string> triggers = new HashSet<string>();
         // The stand-in's controller has a base layer and one more.
         private readonly float[] layerWeights = { 1f, 0f };
-        private readonly Vector3[] ikPositions = new Vector3[4];
-        private readonly float[] ikWeights = new float[4];
+        private readonly Vector3[] ikPositions = new Vector3[2];
+        private readonly float[] ikWeights = new float[2];
 
         internal bool stopped;
 
