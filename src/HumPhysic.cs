@@ -12,7 +12,7 @@ public class HumPhysic : MonoBehaviour {
 
     private Vector3 gravity;
     private Vector3 gravityNormal = Vector3.down;
-    private float gravityMagnit = 9f;
+    private float gravityMagnit = GRAVITY_STANDART;
     private float checkGraundStartPosYCompensation = 0.7f;
     private float distToGround = 1f;
     private Vector3 prevVelocity = Vector3.zero;
@@ -154,13 +154,11 @@ public class HumPhysic : MonoBehaviour {
     {
         RaycastHit hit;
         float maxdist = checkGraundStartPosYCompensation + gravityMagnit * animUpdateInterval * 3;
-        float res = 0f;
         if(rgb.velocity.magnitude < 1f)
         {
             if(fIKpos.LeftFootOffsetByGravAxis > -fIKpos.FootLengsCompensation * 5 && fIKpos.RightFootOffsetByGravAxis > -fIKpos.FootLengsCompensation * 5)
             {
-                res = -Mathf.Min(fIKpos.LeftFootOffsetByGravAxis, fIKpos.RightFootOffsetByGravAxis) - 0.02f;
-                return res;
+                return -Mathf.Min(fIKpos.LeftFootOffsetByGravAxis, fIKpos.RightFootOffsetByGravAxis) - 0.02f;
             }
         }
         // The ray starts checkGraundStartPosYCompensation above the pivot. A miss returns the full
