@@ -14,13 +14,13 @@ public class GravityAnomalia : MonoBehaviour {
 	
 	void FixedUpdate () {
         var localPosSelf = transform.InverseTransformPoint(hp.transform.position);
-        var localPosSelfWgY0 = new Vector3(0, localPosSelf.y, localPosSelf.z);
+        var localPosSelfX0 = new Vector3(0, localPosSelf.y, localPosSelf.z);
 
         // Inside radius 4 with local x below weight, gravity points away from the local x axis at
         // standard strength. Outside, it falls back to Physics.gravity.
         if(localPosSelf.magnitude < radius && localPosSelf.x < weight)
         {
-            hp.Gravity = localPosSelfWgY0.normalized * HumPhysic.GRAVITY_STANDART;
+            hp.Gravity = localPosSelfX0.normalized * HumPhysic.GRAVITY_STANDART;
         }
         else
         {
