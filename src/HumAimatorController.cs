@@ -72,15 +72,15 @@ public class HumAimatorController : MonoBehaviour {
     /// Called every physics step by HumPhysic. The landing trigger fires only on the change from
     /// air to ground.
     /// </summary>
-    public void SetGroundContact(bool vol, Vector3 velocity)
+    public void SetGroundContact(bool isOnGround, Vector3 velocity)
     {
-        if (vol)
+        if (isOnGround)
         {
             if (!onGround)
             {
                 antr.SetTrigger("landing");
             }
         }
-        onGround = vol;
+        onGround = isOnGround;
     }
 }
